@@ -1,11 +1,10 @@
 using System;
 using System.Linq;
 using System.Data;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Shapes.Charts;
-using PPL_CorvusImageViewer;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Shapes.Charts;
 using PPL_Lib;
 using PPL_Lib.ReportItems;
 
@@ -291,10 +290,9 @@ namespace OCalcProReporting
 			cCurrentTable.TopPadding = Unit.FromInch(0.03);
 
 			cCurrentTable.SetEdge(0, 0, cCurrentTable.Columns.Count, cCurrentTable.Rows.Count, Edge.Box, BorderStyle.Single, 1, Colors.Black);
-			// This boxes the two nominal columns by counting back 4 from the last column. With the
-			// standard 9-column layout this lands on the 6th and 7th columns instead, so the
-			// offset depends on the column count.
-			cCurrentTable.SetEdge(cCurrentTable.Columns.Count - 4, 0, 2, cCurrentTable.Rows.Count, Edge.Box, BorderStyle.Single, 1, Colors.Black);
+			// This boxes the two nominal columns, which follow the 7 columns of Description, Lead
+			// Length, Lead Angle and Height in both layouts.
+			cCurrentTable.SetEdge(7, 0, 2, cCurrentTable.Rows.Count, Edge.Box, BorderStyle.Single, 1, Colors.Black);
 			
 			FinalizeTable(20);
 			cDocument.LastSection.AddParagraph("\n");
@@ -304,10 +302,9 @@ namespace OCalcProReporting
 		{
 			if(pGuy.Rows.Count == 0) return;
 
-			// Fixed at 14 columns: the Description and Type cells take 3, the Owner column 1 and
-			// ten data columns 1 each. In the standard report the Owner cell is null, so the row
-			// fills one column fewer.
-			CreateTable(ReportFont.cPageWidth, 14);
+			// The Description and Type cells take 3, the Owner column 1 and ten data columns 1 each:
+			// 14 columns, or 13 in the standard report, where the Owner cell is null.
+			CreateTable(ReportFont.cPageWidth, IsStandardReport == true ? 13 : 14);
 			cCurrentTable.Format.Font = SmallFont.Clone();
 			cCurrentTable.Borders.Visible = false;
 
@@ -358,6 +355,32 @@ namespace OCalcProReporting
 
 			FinalizeTable(20);
 			cDocument.LastSection.AddParagraph("\n");
+		}
+
+		// The capacity bands, from below the low limit up to above the high limit.
+		private static readonly string[] cBandNames = { "Adequate", "Near Capacity", "At Capacity", "Inadequate" };
+		private static readonly Color[] cBandColors = { Colors.Black, Colors.Blue, Colors.DarkOrange, Colors.Red };
+
+		private int GetBandFromValueAndTolerance(double pValue, double pLow, double pMiddle, double pHigh)
+		{
+			if(pValue > pHigh) return 3;
+			if(pValue >= pMiddle) return 2;
+			return pValue >= pLow ? 1 : 0;
+		}
+
+		private Color GetColorFromValueAndTolerance(double pValue, double pLow, double pMiddle, double pHigh)
+		{
+			return cBandColors[GetBandFromValueAndTolerance(pValue, pLow, pMiddle, pHigh)];
+		}
+
+		private string GetNameFromValueAndTolerance(double pValue, double pLow, double pMiddle, double pHigh)
+		{
+			return cBandNames[GetBandFromValueAndTolerance(pValue, pLow, pMiddle, pHigh)];
+		}
+
+		private string ScrubOwner(string pOwner)
+		{
+			return pOwner.Trim();
 		}
 	}
 }

@@ -4,8 +4,8 @@ using System.Drawing;
 using System.Data;
 using PPL_Lib;
 using PPL_Lib.ReportItems;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 
 namespace OCalcProReporting
 {
@@ -250,6 +250,88 @@ public partial class Report : ReportTemplate
             GO95summaryTable(ReportParameters, pPole);
         }
     }
+
+	private void StandardSummaryTable(ReportParameters RP, PPLPole pPole)
+	{
+		this.SummaryTable("Pole Summary", RP, "Pole Capacity Used\n(%)", (RP.Sum_Bending_Moment_GL / RP.Pole_Allowable_Moment_GL * 100).ToString("0.0"));
+	}
+
+	private void GO95summaryTable(ReportParameters RP, PPLPole pPole)
+	{
+		this.SummaryTable("GO95 Pole Summary", RP, "Safety Factor\n(Allowable / Applied)", (RP.Pole_Allowable_Moment_GL / RP.Sum_Bending_Moment_GL).ToString("0.00"));
+	}
+
+	// The pole's facts, shared by both summary layouts, and the layout's result in the last column.
+	private void SummaryTable(string pCaption, ReportParameters RP, string pResultHeader, string pResult)
+	{
+		this.CreateTable(this.ReportFont.cPageWidth, 6);
+		this.cCurrentTable.Borders.Visible = false;
+		this.cCurrentTable.Format.Font = this.SmallFont.Clone();
+		this.AddRow(this.Cell(pCaption, 6, this.White, this.JustifyLeft, this.StandardFont, this.Bold));
+		this.AddRow(this.Cell("Length Above Ground\n(" + RP.Units_Len_Large_Abrev + ")", this.Bold, this.White, this.JustifyCenter, this.SmallFont),
+					this.Cell("Setting Depth\n(" + RP.Units_Len_Large_Abrev + ")", this.Bold, this.White, this.JustifyCenter, this.SmallFont),
+					this.Cell("Circumference at GL\n(" + RP.Units_Len_Small_Abrev + ")", this.Bold, this.White, this.JustifyCenter, this.SmallFont),
+					this.Cell("Allowable Moment at GL\n(" + RP.Units_Moment_Abrev + ")", this.Bold, this.White, this.JustifyCenter, this.SmallFont),
+					this.Cell("Bending Moment at GL\n(" + RP.Units_Moment_Abrev + ")", this.Bold, this.White, this.JustifyCenter, this.SmallFont),
+					this.Cell(pResultHeader, this.Bold, this.White, this.JustifyCenter, this.SmallFont));
+		this.cCurrentRow.Borders.Visible = true;
+		this.AddRow(this.Cell((RP.Pole_Actual_length - RP.Pole_SettingDepth).ToString("0.00"), White, JustifyRight, SmallFont),
+					this.Cell(RP.Pole_SettingDepth.ToString("0.00"), White, JustifyRight, SmallFont),
+					this.Cell(RP.Pole_Effective_GL_Circumference.ToString("0.00"), White, JustifyRight, SmallFont),
+					this.Cell(RP.Pole_Allowable_Moment_GL.ToString("N0"), White, JustifyRight, SmallFont),
+					this.Cell(RP.Sum_Bending_Moment_GL.ToString("N0"), White, JustifyRight, SmallFont),
+					this.Cell(pResult, Yellow, JustifyRight, StandardFont));
+
+		this.cCurrentTable.BottomPadding = Unit.FromInch(.03);
+		this.cCurrentTable.TopPadding = Unit.FromInch(.03);
+		this.cCurrentTable.SetEdge(0, 0, this.cCurrentTable.Columns.Count, this.cCurrentTable.Rows.Count, Edge.Box, BorderStyle.Single, 1, Colors.Black);
+		this.FinalizeTable(20);
+		this.cDocument.LastSection.AddParagraph("\n");
+	}
+
+	/// <summary>
+	/// Returns "LoadSummaryByOwner" (one row per owner) and "LoadSummaryByOwnerTotals" (always one
+	/// row), summed over the elements that MakeGroundLineLoadSummaryTable sums.
+	/// </summary>
+	private DataSet MakeLoadSummaryByOwnerDatasets(DataTable pElements, ReportParameters RP)
+	{
+		DataSet File = new DataSet();
+		DataTable ByOwner = File.Tables.Add("LoadSummaryByOwner");
+		DataTable Totals = File.Tables.Add("LoadSummaryByOwnerTotals");
+		// Each element column, and the name it is summed under: name + "Sum" per owner, name + "Total".
+		string[,] Sums = { { "ShearLoad", "ShearLoad" }, { "MomentSumAtGL", "BendingMoment" }, { "BendingStress", "BendingStress" },
+			{ "VerticalLoad", "VerticalLoad" }, { "VerticalStress", "VerticalStress" }, { "TotalStress", "TotalStress" },
+			{ "PercentPoleStressCapacity", "PercentOfPoleStressCapacity" } };
+		string[] Excluded = { "Unset", "Notes", "NodeJunction", "Beam", "Node" };
+		var Elements = pElements.AsEnumerable().Where(element => !Excluded.Contains(element.Field<string>("Type"))).ToList();
+
+		ByOwner.Columns.Add("ElementOwner", typeof(string));
+		ByOwner.Columns.Add("PercentAppliedLoadSum", typeof(double));
+		ByOwner.Columns.Add("PercentAppliedMomentSum", typeof(double));
+		Totals.Columns.Add("PercentAppliedLoadTotal", typeof(double));
+		Totals.Columns.Add("PercentOfAppliedMomentTotal", typeof(double));
+		DataRow Total = Totals.Rows.Add();
+		for (int i = 0; i < Sums.GetLength(0); i++)
+		{
+			ByOwner.Columns.Add(Sums[i, 1] + "Sum", typeof(double));
+			Totals.Columns.Add(Sums[i, 1] + "Total", typeof(double));
+			Total[Sums[i, 1] + "Total"] = Elements.Sum(element => element.Field<double>(Sums[i, 0]));
+		}
+
+		foreach (var Owner in Elements.GroupBy(element => element.Field<string>("Owner")))
+		{
+			DataRow Row = ByOwner.Rows.Add();
+			Row["ElementOwner"] = Owner.Key;
+			for (int i = 0; i < Sums.GetLength(0); i++)
+				Row[Sums[i, 1] + "Sum"] = Owner.Sum(element => element.Field<double>(Sums[i, 0]));
+			// The load share is kept as a fraction, the moment share in percent, as the caller reads them.
+			Row["PercentAppliedLoadSum"] = (double)Row["ShearLoadSum"] / (double)Total["ShearLoadTotal"];
+			Row["PercentAppliedMomentSum"] = (double)Row["BendingMomentSum"] / (double)Total["BendingMomentTotal"] * 100;
+		}
+		Total["PercentAppliedLoadTotal"] = ByOwner.AsEnumerable().Sum(row => row.Field<double>("PercentAppliedLoadSum"));
+		Total["PercentOfAppliedMomentTotal"] = ByOwner.AsEnumerable().Sum(row => row.Field<double>("PercentAppliedMomentSum"));
+		return File;
+	}
 
 }
 }

@@ -2,8 +2,8 @@ using System;
 using System.Linq;
 using System.Data;
 using System.IO;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 using PPL_Lib;
 using PPL_Lib.ReportItems;
 
@@ -11,6 +11,21 @@ namespace OCalcProReporting
 {
     public partial class Report : ReportTemplate
     {
+        /// <summary>
+        /// Lays out the report for the pole from the host's tables Elements, Anchors, Guys and Struts.
+        /// </summary>
+        public override void CreateReport(PPLPole pPole, ReportParameters RP, DataSet pData)
+        {
+            AddSummaryTable(RP, pPole);
+            AddGroundLineLoadSummary(pData.Tables["Elements"], RP);
+            AddLoadSummaryByOwner(pData.Tables["Elements"], RP);
+            AddPoleBuckling(RP);
+            AddGuyAndAnchorTable(pData.Tables["Anchors"], pData.Tables["Guys"], pData.Tables["Struts"], RP);
+            AddGuyAnchorRodLoadSummary(pData.Tables["Anchors"], RP);
+            AddGuyDetailTable(pData.Tables["Guys"], RP);
+            AddNotes(pData.Tables["Elements"]);
+        }
+
         /// <summary>
         /// Builds the ground-line load summary table: one row per element type (anchors left out),
         /// a "Pole Load" total row, then a "Pole Reserve Capacity" row. Columns are 2 wide for the
@@ -25,7 +40,7 @@ namespace OCalcProReporting
             DataSet GLLST = MakeGroundLineLoadSummaryTable(pElement, RP);
 
             string TableName = "Groundline Load Summary  -  Reporting Angle Mode: " + RP.Sum_Reporting_Angle_Type.ToString() + "  -   Reporting Angle: " + RP.Sum_Reporting_Angle.ToString("0.0") + "°";
-            AddRow(Cell(TableName, 12, MigraDoc.DocumentObjectModel.Colors.White, JustifyLeft, StandardFont, Bold));
+            AddRow(Cell(TableName, 12, MigraDocCore.DocumentObjectModel.Colors.White, JustifyLeft, StandardFont, Bold));
             cCurrentRow.Borders.Visible = false;
             cCurrentRow.Borders.Bottom.Visible = (bool)true;
 
@@ -128,16 +143,16 @@ namespace OCalcProReporting
                     Cell(RemainingPoleLoad_GL_Total.ToString("N0"), Yellow, JustifyRight),
                     Cell(RemainingPoleLoad_GL_TotalPercent.ToString("0.0"), Yellow, JustifyRight));
 
-            cCurrentTable.BottomPadding = MigraDoc.DocumentObjectModel.Unit.FromInch((double)0.03);
-            cCurrentTable.TopPadding = MigraDoc.DocumentObjectModel.Unit.FromInch((double)0.03);
+            cCurrentTable.BottomPadding = MigraDocCore.DocumentObjectModel.Unit.FromInch((double)0.03);
+            cCurrentTable.TopPadding = MigraDocCore.DocumentObjectModel.Unit.FromInch((double)0.03);
             // Columns 6 and 7 sit either side of the split between the bending and the
             // vertical/total stress groups; the vertical line marks that split.
             cCurrentTable.Columns[(int)6].Borders.Right.Visible = true;
             cCurrentTable.Columns[(int)7].Borders.Left.Visible = true;
-            cCurrentTable.SetEdge(0, 0, cCurrentTable.Columns.Count, cCurrentTable.Rows.Count, Edge.Box, BorderStyle.Single, Unit.FromPoint((double)1), MigraDoc.DocumentObjectModel.Colors.Black);
+            cCurrentTable.SetEdge(0, 0, cCurrentTable.Columns.Count, cCurrentTable.Rows.Count, Edge.Box, BorderStyle.Single, Unit.FromPoint((double)1), MigraDocCore.DocumentObjectModel.Colors.Black);
             // Draws a line above the last two rows (Pole Load and Pole Reserve Capacity), which
             // depends on those two being added last.
-            cCurrentTable.SetEdge(0, cCurrentTable.Rows.Count - 2, cCurrentTable.Columns.Count, 2, MigraDoc.DocumentObjectModel.Tables.Edge.Top, MigraDoc.DocumentObjectModel.BorderStyle.Single, MigraDoc.DocumentObjectModel.Unit.FromPoint((double)1), MigraDoc.DocumentObjectModel.Colors.Black);
+            cCurrentTable.SetEdge(0, cCurrentTable.Rows.Count - 2, cCurrentTable.Columns.Count, 2, MigraDocCore.DocumentObjectModel.Tables.Edge.Top, MigraDocCore.DocumentObjectModel.BorderStyle.Single, MigraDocCore.DocumentObjectModel.Unit.FromPoint((double)1), MigraDocCore.DocumentObjectModel.Colors.Black);
             FinalizeTable(20);
             cDocument.LastSection.AddParagraph("\n");
         }
