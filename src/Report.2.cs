@@ -99,7 +99,7 @@ namespace OCalcProReporting
 
 			// The table still prints when only anchors exist, but guys are only listed under an
 			// anchor row. If there are guys but no anchors, nothing is printed.
-			if(pAnchors.Rows.Count == 0 && pGuys.Rows.Count == 0) return;
+			if(pAnchors.Rows.Count == 0) return;
 
 			// The top row spans 7+2 columns, plus 2 more for the max-load group in the detailed
 			// report, which must match the table's column count.

@@ -202,12 +202,6 @@ public partial class Report : ReportTemplate
 		if (RP.Sum_Vertical_Buckling_Margin_Of_Safety != 0)
 		{
 			MOS = RP.Sum_Vertical_Buckling_Margin_Of_Safety.ToString("0.00");
-			// When both values are nonzero, the applied text is replaced by load * margin / 100
-			// with two decimals. For example, 1000 and 150 give "1500.00".
-			if (RP.Sum_Vertical_Buckling_Load != 0)
-			{
-				BLA = (RP.Sum_Vertical_Buckling_Load * RP.Sum_Vertical_Buckling_Margin_Of_Safety / 100).ToString("0.00");
-			}
 		}
 		else
 		{

@@ -84,6 +84,7 @@ public class ReportTests
     [Theory]
     [InlineData(0, 150, "N/A", "150.00")]
     [InlineData(2400, 0, "2,400", "N/A")]
+    [InlineData(2400, 150, "2,400", "150.00")]
     public void PoleBuckling_NotApplicableWhereZero(double pLoad, double pMargin, string pApplied, string pSafety)
     {
         DataSet data = Sample();
