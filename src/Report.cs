@@ -40,9 +40,9 @@ namespace OCalcProReporting
             DataSet GLLST = MakeGroundLineLoadSummaryTable(pElement, RP);
 
             string TableName = "Groundline Load Summary  -  Reporting Angle Mode: " + RP.Sum_Reporting_Angle_Type.ToString() + "  -   Reporting Angle: " + RP.Sum_Reporting_Angle.ToString("0.0") + "°";
-            AddRow(Cell(TableName, 12, MigraDocCore.DocumentObjectModel.Colors.White, JustifyLeft, StandardFont, Bold));
+            AddRow(Cell(TableName, 12, Colors.White, JustifyLeft, StandardFont, Bold));
             cCurrentRow.Borders.Visible = false;
-            cCurrentRow.Borders.Bottom.Visible = (bool)true;
+            cCurrentRow.Borders.Bottom.Visible = true;
 
             AddRow(Cell("", 2),
                 Cell("Shear Load*\n(" + RP.Units_Load_Abrev + ")", Bold, JustifyCenter),
@@ -56,16 +56,16 @@ namespace OCalcProReporting
                 Cell("Total Stress\n(" + RP.Units_Press_Small + ")", Bold, JustifyCenter),
                 Cell("Pole Capacity\n(%)", Bold, JustifyCenter));
             cCurrentRow.Borders.Visible = false;
-            cCurrentRow.Borders.Bottom.Visible = (bool)true;
+            cCurrentRow.Borders.Bottom.Visible = true;
 
             DataRow GLPoleSummaryRow = GLLST.Tables["GLPoleSummary"].Rows[0];
 
             double DirectionalInsulatorReductionFactor = 1;
-            // 0.3183098861837907 is 1/π radians (about 18.2°). When the reporting angle is within
+            // 1/π radians is about 18.2°. When the reporting angle is within
             // that of the ground-line load angle, moments are scaled so the total matches
             // RP.Sum_Bending_Moment_GL; otherwise the factor stays 1 and the summed moments are
             // shown as they are.
-            if (PPLPole.AbsoluteAngleDifference(PPLGridModel.Attribute.DegreesToRadians(RP.Sum_Reporting_Angle), PPLGridModel.Attribute.DegreesToRadians(RP.Sum_GLCU_Load_Angle)) < 0.3183098861837907)
+            if (PPLPole.AbsoluteAngleDifference(PPLGridModel.Attribute.DegreesToRadians(RP.Sum_Reporting_Angle), PPLGridModel.Attribute.DegreesToRadians(RP.Sum_GLCU_Load_Angle)) < 1 / Math.PI)
             {
                 // Divides by the summed moment; a total of zero gives an infinite or NaN factor
                 // for every scaled moment below. Example: 8,000 / 10,000 gives 0.8, so an element
@@ -113,7 +113,7 @@ namespace OCalcProReporting
                 Cell(Math.Round((double)GLPoleSummaryRow["ShearLoadTotal"], 1).ToString("N0"), JustifyRight),
                 Cell((Math.Round(((double)GLPoleSummaryRow["PercentAppliedLoadTotal"]) * 100, 2).ToString("0.0")), JustifyRight),
                 Cell((Math.Round((double)GLPoleSummaryRow["BendingMomentTotal"] * DirectionalInsulatorReductionFactor, 0).ToString("N0")), Yellow, JustifyRight),
-                Cell(Math.Round((double)(GLPoleSummaryRow["PercentOfAppliedMomentTotal"]), 2).ToString("0.0"), JustifyRight),
+                Cell(Math.Round((double)GLPoleSummaryRow["PercentOfAppliedMomentTotal"], 2).ToString("0.0"), JustifyRight),
                 Cell(Math.Round(GLPoleMomentPercentSum, 2).ToString("0.0"), Yellow, JustifyRight),
                 Cell(Math.Round((double)GLPoleSummaryRow["BendingStressTotal"], 1).ToString("N0"), Yellow, JustifyRight),
                 Cell(Math.Round((double)GLPoleSummaryRow["VerticalLoadTotal"], 0).ToString("N0"), JustifyRight),
@@ -143,16 +143,16 @@ namespace OCalcProReporting
                     Cell(RemainingPoleLoad_GL_Total.ToString("N0"), Yellow, JustifyRight),
                     Cell(RemainingPoleLoad_GL_TotalPercent.ToString("0.0"), Yellow, JustifyRight));
 
-            cCurrentTable.BottomPadding = MigraDocCore.DocumentObjectModel.Unit.FromInch((double)0.03);
-            cCurrentTable.TopPadding = MigraDocCore.DocumentObjectModel.Unit.FromInch((double)0.03);
+            cCurrentTable.BottomPadding = Unit.FromInch(0.03);
+            cCurrentTable.TopPadding = Unit.FromInch(0.03);
             // Columns 6 and 7 sit either side of the split between the bending and the
             // vertical/total stress groups; the vertical line marks that split.
-            cCurrentTable.Columns[(int)6].Borders.Right.Visible = true;
-            cCurrentTable.Columns[(int)7].Borders.Left.Visible = true;
-            cCurrentTable.SetEdge(0, 0, cCurrentTable.Columns.Count, cCurrentTable.Rows.Count, Edge.Box, BorderStyle.Single, Unit.FromPoint((double)1), MigraDocCore.DocumentObjectModel.Colors.Black);
+            cCurrentTable.Columns[6].Borders.Right.Visible = true;
+            cCurrentTable.Columns[7].Borders.Left.Visible = true;
+            cCurrentTable.SetEdge(0, 0, cCurrentTable.Columns.Count, cCurrentTable.Rows.Count, Edge.Box, BorderStyle.Single, Unit.FromPoint(1), Colors.Black);
             // Draws a line above the last two rows (Pole Load and Pole Reserve Capacity), which
             // depends on those two being added last.
-            cCurrentTable.SetEdge(0, cCurrentTable.Rows.Count - 2, cCurrentTable.Columns.Count, 2, MigraDocCore.DocumentObjectModel.Tables.Edge.Top, MigraDocCore.DocumentObjectModel.BorderStyle.Single, MigraDocCore.DocumentObjectModel.Unit.FromPoint((double)1), MigraDocCore.DocumentObjectModel.Colors.Black);
+            cCurrentTable.SetEdge(0, cCurrentTable.Rows.Count - 2, cCurrentTable.Columns.Count, 2, Edge.Top, BorderStyle.Single, Unit.FromPoint(1), Colors.Black);
             FinalizeTable(20);
             cDocument.LastSection.AddParagraph("\n");
         }
@@ -203,7 +203,6 @@ namespace OCalcProReporting
                                 element.Field<string>("Type") != "NodeJunction" &&
                                 element.Field<string>("Type") != "Beam" &&
                                 element.Field<string>("Type") != "Node"
-                                let ShearLoad = element.Field<double>("ShearLoad")
                                 group element by element.Field<string>("Type") into g
                                 select new
                                 {
