@@ -44,15 +44,15 @@ namespace OCalcProReporting
 			
 			foreach(DataRow row in pAnchor.Rows)
 			{
-				double dRodOrHoldingAbrev = 0;
+				double dRodOrHoldingStrength = 0;
 				// The strength shown is the weaker of rod and holding strength, rounded to whole
 				// units. Rod 16,000 and holding 12,500 shows 12,500.
 				if((double)row["RodStrength"] <= (double)row["HoldingStrength"])
-					dRodOrHoldingAbrev = Math.Round((double)row["RodStrength"], 0);										
+					dRodOrHoldingStrength = Math.Round((double)row["RodStrength"], 0);										
 				else
-					dRodOrHoldingAbrev = Math.Round((double)row["HoldingStrength"], 0);	
+					dRodOrHoldingStrength = Math.Round((double)row["HoldingStrength"], 0);	
 
-				string sRodOrHoldingAbrev = dRodOrHoldingAbrev.ToString("N0");
+				string sRodOrHoldingStrength = dRodOrHoldingStrength.ToString("N0");
 				string sOwner = "";
 				// An owner set to "<UNDEFINED>", in any letter case, leaves the Owner cell blank.
 				// The detail table prints the scrubbed owner without this check.
@@ -70,7 +70,7 @@ namespace OCalcProReporting
 					Cell(Math.Round((double)row["RodLengthAGL"], 2).ToString("0.00"), White, JustifyRight, SmallFont),
 					Cell(Math.Round((double)row["Offset"], 2).ToString("0.00"), White, JustifyRight, SmallFont),
 					Cell(Math.Round((double)row["Angle"], 1).ToString("0.0"), White, JustifyRight, SmallFont),
-					Cell(sRodOrHoldingAbrev, White, JustifyRight, SmallFont),
+					Cell(sRodOrHoldingStrength, White, JustifyRight, SmallFont),
 					Cell(Math.Round((double)row["StrengthFactor"], 2).ToString("0.00"), White, JustifyRight, SmallFont),
 					Cell(Math.Round((double)row["Capacity_Allowable"], 0).ToString("N0"), White, JustifyRight, SmallFont),
 					Cell(Math.Round((double)row["Capacity_Consumed_Max"], 0).ToString("N0"), White, JustifyRight, SmallFont),
@@ -125,12 +125,12 @@ namespace OCalcProReporting
 			});
 			cCurrentRow.Borders.Visible = true;
 
-			double dAnchorMaxNominalAbrev = 0.0;
-			double dAnchorMaxCapacityAbrev = 0.0;
-			double dGuyMaxNominalAbrev = 0.0;
-			double dGuyMaxCapacityAbrev = 0.0;
-			double dStrutMaxNominalAbrev = 0.0;
-			double dStrutMaxCapacityAbrev = 0.0;
+			double dAnchorMaxNominal = 0.0;
+			double dAnchorMaxCapacity = 0.0;
+			double dGuyMaxNominal = 0.0;
+			double dGuyMaxCapacity = 0.0;
+			double dStrutMaxNominal = 0.0;
+			double dStrutMaxCapacity = 0.0;
 			
 			// Non-breaking spaces are used so the indents that show guy and strut nesting survive
 			// cell text layout.
@@ -149,8 +149,8 @@ namespace OCalcProReporting
 				double dCapacityConsumedPercent = dCapacityConsumed / dCapacityAllowable * 100.0;
 				double dCapacityConsumed_Max_Percent = dCapacityConsumed_Max / dCapacityAllowable * 100.0;
 
-				dAnchorMaxNominalAbrev = Math.Max(dCapacityConsumedPercent, dAnchorMaxNominalAbrev);
-				dAnchorMaxCapacityAbrev = Math.Max(dCapacityConsumed_Max_Percent, dAnchorMaxCapacityAbrev);
+				dAnchorMaxNominal = Math.Max(dCapacityConsumedPercent, dAnchorMaxNominal);
+				dAnchorMaxCapacity = Math.Max(dCapacityConsumed_Max_Percent, dAnchorMaxCapacity);
 
 				// Average wind angle of guy cables for this anchor
 				string sGUID = pRowAnchor["Guid"].ToString();
@@ -193,13 +193,13 @@ namespace OCalcProReporting
 				foreach(DataRow pRowGuy in pGuys.Rows)
 				{
 					// We only do guys that are attached directly to this assembly
-					PPLAnchor pPPLAnchor2 = cPPLMain.FindElementByGuid(new Guid(pRowGuy["Guid"].ToString()), cPPLMain.cCurrentGroundlineElement).Parent as PPLAnchor;
+					PPLAnchor pGuyAnchor = cPPLMain.FindElementByGuid(new Guid(pRowGuy["Guid"].ToString()), cPPLMain.cCurrentGroundlineElement).Parent as PPLAnchor;
 					// A guy is listed under this anchor when its parent is this anchor or merged
 					// with it, so one guy can appear under more than one merged anchor. Its
 					// percentages then count toward the guy maxima each time, which leaves the
 					// maxima unchanged. The parent lookup and cast must yield an anchor, or the
 					// merged check is made on null.
-					if(pPPLAnchor2 == pPPLAnchor || pPPLAnchor2.MergedWithAnchor(pPPLAnchor))
+					if(pGuyAnchor == pPPLAnchor || pGuyAnchor.MergedWithAnchor(pPPLAnchor))
 					{
 						double pTension = (double)pRowGuy["TensionAppliedTotal"];
 						double pCapacityAllowable = (double)pRowGuy["Capacity_Allowable"];
@@ -210,11 +210,9 @@ namespace OCalcProReporting
 						// gives 50.0%.
 						double dCapacityConsumed_Nominal = pTension / pCapacityAllowable * 100.0;
 						double dGuyCapacityConsumed_Max = pCapacityConsumedMax / pCapacityAllowable * 100.0;
-						dGuyMaxNominalAbrev = Math.Max(dCapacityConsumed_Nominal, dGuyMaxNominalAbrev);
-						dGuyMaxCapacityAbrev = Math.Max(dGuyCapacityConsumed_Max, dGuyMaxCapacityAbrev);
+						dGuyMaxNominal = Math.Max(dCapacityConsumed_Nominal, dGuyMaxNominal);
+						dGuyMaxCapacity = Math.Max(dGuyCapacityConsumed_Max, dGuyMaxCapacity);
 
-						CellDefinition dbl1 = Cell(new object[] { dCapacityConsumed_Nominal.ToString("0.0"), Yellow, JustifyRight, StandardFont, Bold, GetColorFromValueAndTolerance(dCapacityConsumed_Nominal, dLowLimit, dMiddleLimit, dHighLimit) });
-						CellDefinition dbl2 = Cell(new object[] { Math.Round(dGuyCapacityConsumed_Max,1).ToString("0.0"), Yellow, JustifyRight, StandardFont, Bold, GetColorFromValueAndTolerance(dGuyCapacityConsumed_Max, dLowLimit, dMiddleLimit, dHighLimit) });
 						
 						AddRow(new CellDefinition[] 
 						{
@@ -222,9 +220,9 @@ namespace OCalcProReporting
 							Cell(),
 							Cell(),
 							Cell(new object[] { Math.Round((double)pRowGuy["Height"], 2).ToString("0.0"), JustifyRight }),
-							dbl1,
+							Cell(new object[] { dCapacityConsumed_Nominal.ToString("0.0"), Yellow, JustifyRight, StandardFont, Bold, GetColorFromValueAndTolerance(dCapacityConsumed_Nominal, dLowLimit, dMiddleLimit, dHighLimit) }),
 							Cell(new object[] { RP.Sum_MCU_Wind_Angle.ToString("0.0"), JustifyRight }),
-							IsStandardReport == true ? null : dbl2,		
+							IsStandardReport == true ? null : Cell(new object[] { Math.Round(dGuyCapacityConsumed_Max,1).ToString("0.0"), Yellow, JustifyRight, StandardFont, Bold, GetColorFromValueAndTolerance(dGuyCapacityConsumed_Max, dLowLimit, dMiddleLimit, dHighLimit) }),		
 							IsStandardReport == true ? null : Cell(new object[] { Math.Round((double)pRowGuy["Wind_Angle"], 1).ToString("0.0"), JustifyRight }),		
 						});
 
@@ -242,8 +240,8 @@ namespace OCalcProReporting
 								double dStrutTotalPercent = pLoadTotalBase / pCapacity * 100.0;
 								double dStrutMaxPercent = pLoadMaxBase / pCapacity * 100.0;
 
-								dStrutMaxNominalAbrev = Math.Max(dStrutTotalPercent, dStrutMaxNominalAbrev);
-								dStrutMaxCapacityAbrev = Math.Max(dStrutMaxPercent, dStrutMaxCapacityAbrev);
+								dStrutMaxNominal = Math.Max(dStrutTotalPercent, dStrutMaxNominal);
+								dStrutMaxCapacity = Math.Max(dStrutMaxPercent, dStrutMaxCapacity);
 
 								String att = "Truss";
 								// The strut label comes from the anchor found for this row, not
@@ -251,8 +249,6 @@ namespace OCalcProReporting
 								// anchor is labelled by the anchor it is listed under.
 								if(pPPLAnchor.IsTrussAnchor() == false) att = "Sidewalk";
 
-								CellDefinition dbl3 = Cell(new object[] { dStrutTotalPercent.ToString("0.0"), Yellow, JustifyRight, StandardFont, Bold, GetColorFromValueAndTolerance(dStrutTotalPercent, dLowLimit, dMiddleLimit, dHighLimit) });
-								CellDefinition dbl4 = Cell(new object[] { dStrutMaxPercent.ToString("0.0"), Yellow, JustifyRight, StandardFont, Bold, GetColorFromValueAndTolerance(dStrutMaxPercent, dLowLimit, dMiddleLimit, dHighLimit) });
 								
 								AddRow(new CellDefinition[] 
 								{
@@ -260,23 +256,23 @@ namespace OCalcProReporting
 									Cell(new object[] { Math.Round((double)pRowStrut["StrutLength"], 2).ToString("0.0"), JustifyRight }),
 									Cell(new object[] { Math.Round((double)pRowStrut["Angle"], 2).ToString("0.0"), JustifyRight }),	
 									Cell(new object[] { Math.Round((double)pRowStrut["StrutHeight"], 2).ToString("0.0"), JustifyRight }),
-									dbl3,
+									Cell(new object[] { dStrutTotalPercent.ToString("0.0"), Yellow, JustifyRight, StandardFont, Bold, GetColorFromValueAndTolerance(dStrutTotalPercent, dLowLimit, dMiddleLimit, dHighLimit) }),
 									Cell(new object[] { RP.Sum_MCU_Wind_Angle.ToString("0.0"), JustifyRight }),
-									IsStandardReport == true ? null : dbl4,
+									IsStandardReport == true ? null : Cell(new object[] { dStrutMaxPercent.ToString("0.0"), Yellow, JustifyRight, StandardFont, Bold, GetColorFromValueAndTolerance(dStrutMaxPercent, dLowLimit, dMiddleLimit, dHighLimit) }),
 									IsStandardReport == true ? null : Cell(new object[] { Math.Round((double)pRowGuy["Wind_Angle"],1).ToString("0.0"), JustifyRight }),
 								});
 							} // if this strut matches the guy we're doing
 						} // for each possible strut
 					} // if this cable matches the anchor/assembly we're looking for
 				} // for each possible guy cable
-			} // for ach possible anchor/assembly
+			} // for each possible anchor/assembly
 
 
 			// The system summary uses the single worst percentage over all anchors, guys and
 			// struts, separately for the nominal and max-load columns. A 40% anchor with a 92%
 			// strut is rated as 92%.
-			double dMaxAllAssembliesNominal = Math.Max(Math.Max(dAnchorMaxNominalAbrev, dGuyMaxNominalAbrev), dStrutMaxNominalAbrev);
-			double dMaxAllAssembliesCapacity = Math.Max(Math.Max(dAnchorMaxCapacityAbrev, dGuyMaxCapacityAbrev), dStrutMaxCapacityAbrev);
+			double dMaxAllAssembliesNominal = Math.Max(Math.Max(dAnchorMaxNominal, dGuyMaxNominal), dStrutMaxNominal);
+			double dMaxAllAssembliesCapacity = Math.Max(Math.Max(dAnchorMaxCapacity, dGuyMaxCapacity), dStrutMaxCapacity);
 
 			AddRow(new CellDefinition [] 
 			{

@@ -60,7 +60,7 @@ namespace OCalcProReporting
 
             DataRow GLPoleSummaryRow = GLLST.Tables["GLPoleSummary"].Rows[0];
 
-            double DirectionalInsulatorReductionFactor = 1;
+            double MomentScaleFactor = 1;
             // 1/π radians is about 18.2°. When the reporting angle is within
             // that of the ground-line load angle, moments are scaled so the total matches
             // RP.Sum_Bending_Moment_GL; otherwise the factor stays 1 and the summed moments are
@@ -70,7 +70,7 @@ namespace OCalcProReporting
                 // Divides by the summed moment; a total of zero gives an infinite or NaN factor
                 // for every scaled moment below. Example: 8,000 / 10,000 gives 0.8, so an element
                 // summing 2,500 is shown as 2,000.
-                DirectionalInsulatorReductionFactor = RP.Sum_Bending_Moment_GL / (double)GLPoleSummaryRow["BendingMomentTotal"];
+                MomentScaleFactor = RP.Sum_Bending_Moment_GL / (double)GLPoleSummaryRow["BendingMomentTotal"];
             }
 
             //Place all element rows.
@@ -82,9 +82,9 @@ namespace OCalcProReporting
                 // Pole Load row.
                 if (element["ElementType"].ToString() != "Anchors")
                 {
-                    double BendingMoment = (double)element["BendingMomentSum"] * DirectionalInsulatorReductionFactor;
+                    double BendingMoment = (double)element["BendingMomentSum"] * MomentScaleFactor;
                     // Recomputed from the scaled moment rather than read from
-                    // PercentOfPoleMomentCapacitySum, so it follows the reduction factor. Example:
+                    // PercentOfPoleMomentCapacitySum, so it follows the scale factor. Example:
                     // 2,000 / 50,000 * 100 = 4.0.
                     double PercentOfPoleMomentCapacity = BendingMoment / RP.Pole_Allowable_Moment_GL * 100;
 
@@ -112,7 +112,7 @@ namespace OCalcProReporting
                 Cell("Pole Load", 2, JustifyLeft),
                 Cell(Math.Round((double)GLPoleSummaryRow["ShearLoadTotal"], 1).ToString("N0"), JustifyRight),
                 Cell((Math.Round(((double)GLPoleSummaryRow["PercentAppliedLoadTotal"]) * 100, 2).ToString("0.0")), JustifyRight),
-                Cell((Math.Round((double)GLPoleSummaryRow["BendingMomentTotal"] * DirectionalInsulatorReductionFactor, 0).ToString("N0")), Yellow, JustifyRight),
+                Cell((Math.Round((double)GLPoleSummaryRow["BendingMomentTotal"] * MomentScaleFactor, 0).ToString("N0")), Yellow, JustifyRight),
                 Cell(Math.Round((double)GLPoleSummaryRow["PercentOfAppliedMomentTotal"], 2).ToString("0.0"), JustifyRight),
                 Cell(Math.Round(GLPoleMomentPercentSum, 2).ToString("0.0"), Yellow, JustifyRight),
                 Cell(Math.Round((double)GLPoleSummaryRow["BendingStressTotal"], 1).ToString("N0"), Yellow, JustifyRight),
@@ -121,13 +121,13 @@ namespace OCalcProReporting
                 Cell(Math.Round((double)GLPoleSummaryRow["TotalStressTotal"], 0).ToString("N0"), Yellow, JustifyRight),
                 Cell(Math.Round((double)GLPoleSummaryRow["PercentOfPoleStressCapacityTotal"], 1).ToString("0.0"), Yellow, JustifyRight));
 
-            // Uses the same reduction factor as the moment column so reserve plus the shown total
+            // Uses the same scale factor as the moment column so reserve plus the shown total
             // equals Pole_Allowable_Moment_GL.
-            double RemainingPoleLoad_GL_Moment = RP.Pole_Allowable_Moment_GL - (double)GLPoleSummaryRow["BendingMomentTotal"] * DirectionalInsulatorReductionFactor;
+            double RemainingPoleLoad_GL_Moment = RP.Pole_Allowable_Moment_GL - (double)GLPoleSummaryRow["BendingMomentTotal"] * MomentScaleFactor;
             // Example: element shares of 40.0 and 25.5 leave 100 - 65.5 = 34.5. A negative value
             // means the allowable moment is exceeded.
-            double RemainingPoleLoad_GL_MomentPerecent = (100.0 - GLPoleMomentPercentSum);
-            // Bending and total stress are not scaled by the reduction factor, unlike moment.
+            double RemainingPoleLoad_GL_MomentPercent = (100.0 - GLPoleMomentPercentSum);
+            // Bending and total stress are not scaled, unlike moment.
             double RemainingPoleLoad_GL_Bending = RP.Pole_Allowable_Stress_GL - (double)GLPoleSummaryRow["BendingStressTotal"];
             double RemainingPoleLoad_GL_Total = RP.Pole_Allowable_Stress_GL - (double)GLPoleSummaryRow["TotalStressTotal"];
             double RemainingPoleLoad_GL_TotalPercent = 100.0 - (double)GLPoleSummaryRow["PercentOfPoleStressCapacityTotal"];
@@ -137,7 +137,7 @@ namespace OCalcProReporting
                     Cell(), Cell(),
                     Cell(RemainingPoleLoad_GL_Moment.ToString("N0"), Yellow, JustifyRight),
                     Cell(),
-                    Cell(RemainingPoleLoad_GL_MomentPerecent.ToString("0.0"), Yellow, JustifyRight),
+                    Cell(RemainingPoleLoad_GL_MomentPercent.ToString("0.0"), Yellow, JustifyRight),
                     Cell(RemainingPoleLoad_GL_Bending.ToString("N0"), Yellow, JustifyRight),
                     Cell(), Cell(),
                     Cell(RemainingPoleLoad_GL_Total.ToString("N0"), Yellow, JustifyRight),
