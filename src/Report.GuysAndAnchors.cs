@@ -213,7 +213,6 @@ namespace OCalcProReporting
 						dGuyMaxNominal = Math.Max(dCapacityConsumed_Nominal, dGuyMaxNominal);
 						dGuyMaxCapacity = Math.Max(dGuyCapacityConsumed_Max, dGuyMaxCapacity);
 
-						
 						AddRow(new CellDefinition[] 
 						{
 							Cell(new object[] { spaceX5 + blackCircle + pRowGuy["Description"].ToString() + " (" + pRowGuy["Type"].ToString() + ")", 4, JustifyLeft }),
@@ -249,7 +248,6 @@ namespace OCalcProReporting
 								// anchor is labelled by the anchor it is listed under.
 								if(pPPLAnchor.IsTrussAnchor() == false) att = "Sidewalk";
 
-								
 								AddRow(new CellDefinition[] 
 								{
 									Cell(new object[] { spaceX5 + spaceX5 + emptyCircle + att + " Strut", 4, JustifyLeft}),
